@@ -370,26 +370,26 @@ public class LevelManager : MonoBehaviour {
 		//platform colliders ontriiger touch with apple
 
 		score++;
-		// The thresholds use >=, so each milestone event is logged again on every later platform.
-		if (score >= 5) {
+		// Each milestone event is logged once, on the platform that reaches it.
+		if (score == 5) {
 			FlurryAgent.Instance.logEvent ("5 reached");
 		}
-		if (score >= 10) {
+		if (score == 10) {
 			FlurryAgent.Instance.logEvent ("10 reached");
 		}
-		if (score >= 15) {
+		if (score == 15) {
 			FlurryAgent.Instance.logEvent ("15 reached");
 		}
-		if (score >= 20) {
+		if (score == 20) {
 			FlurryAgent.Instance.logEvent ("20 reached");
 		}
-		if (score >= 30) {
+		if (score == 30) {
 			FlurryAgent.Instance.logEvent ("30 reached");
 		}
-		if (score >= 40) {
+		if (score == 40) {
 			FlurryAgent.Instance.logEvent ("40 reached");
 		}
-		if (score >= 50) {
+		if (score == 50) {
 			FlurryAgent.Instance.logEvent ("50 reached");
 		}
 		scoreText.text = "" + score;
@@ -497,6 +497,7 @@ public class LevelManager : MonoBehaviour {
 		ShowGameOverScreen ();
 		// Parenting to the global object is what the next round's Awake checks for and undoes.
 		character.transform.SetParent (GlobalManager.GetInstance().transform);
+		GlobalManager.GetInstance().character = character;
 		character.transform.position += new Vector3 (0, 2, 0);
 
 	}
@@ -735,7 +736,7 @@ public class LevelManager : MonoBehaviour {
 		if (dir != Vector2.zero) {
 			dir = dir.normalized;
 			LeanTween.cancel(buttonAdUnavailable);
-			Vector3 _orig = buttonAd.GetComponentInParent<MenuAnimated>().buttons[buttonRoulette];
+			Vector3 _orig = buttonAd.GetComponentInParent<MenuAnimated>().buttons[buttonAd];
 			LeanTween.moveX(buttonAdUnavailable,_orig.x + 10*(dir.x), 0.25f).setEase(LeanTweenType.easeOutBack);
 			LeanTween.moveX(buttonAdUnavailable,_orig.x, 0.25f).setEase(LeanTweenType.easeOutBack).setDelay(0.25f);
 		}
