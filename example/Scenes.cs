@@ -109,6 +109,7 @@ public static class Scenes {
 		ac.worm1.tag = ac.worm2.tag = "leg";
 		ac.j1 = apple.GetComponents<SpringJoint2D>()[0];
 		ac.j2 = apple.GetComponents<SpringJoint2D>()[1];
+		ac.j1.distance = ac.j2.distance = 0.3f;
 		ac.j1.connectedBody = ac.worm1.GetComponent<Rigidbody2D>();
 		ac.j2.connectedBody = ac.worm2.GetComponent<Rigidbody2D>();
 

@@ -294,6 +294,10 @@ namespace UnityEngine {
 		public T GetComponentInParent<T>() {
 			return go.GetComponentInParent<T>();
 		}
+
+		public void SendMessage(string methodName, object value = null) {
+			go.SendMessage(methodName, value);
+		}
 	}
 
 	public class Behaviour : Component {

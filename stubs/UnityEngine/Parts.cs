@@ -120,14 +120,14 @@ namespace UnityEngine {
 
 	public class Material : Object {
 		public Color color = Color.white;
-		private Vector2 offset, scale = new Vector2(1, 1);
+		public Vector2 mainTextureOffset, mainTextureScale = new Vector2(1, 1);
 
 		public Vector2 GetTextureScale(string propertyName) {
-			return scale;
+			return mainTextureScale;
 		}
 
 		public void SetTextureOffset(string propertyName, Vector2 value) {
-			offset = value;
+			mainTextureOffset = value;
 		}
 	}
 
