@@ -46,7 +46,11 @@ public class MenuTests : GameTest {
 		StartRound();
 		Lose();
 		Animation mute = Level.settingsMenu.GetComponent<MenuAnimated>().userObject.GetComponent<Animation>();
-		Run("click OnSettings", "wait 0.6");
+		Run("click OnSettings", "wait 0.1");
+		float noAds = Level.settingsMenu.GetComponent<MenuAnimated>().buttons[Level.buttonNoAds].x;
+		Assert.True(Level.buttonNoAds.transform.position.x < noAds - 100);
+		Run("wait 0.5");
+		Assert.Equal(noAds, Level.buttonNoAds.transform.position.x, 1);
 		Assert.True(Level.settingsMenu.activeSelf && Level.buttonNoAds.activeSelf && !Level.gameOverMenu.activeSelf);
 		Assert.Equal(1, AudioListener.volume);
 		Assert.Equal(WrapMode.Loop, mute.wrapMode);
