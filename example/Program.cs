@@ -19,6 +19,7 @@ public static class Program {
 		while (!Host.quit && (line = Console.ReadLine()) != null) {
 			Run(line);
 		}
+		Host.Broadcast("OnApplicationQuit");
 	}
 
 	static Vector3 Centre { get { return new Vector3(Screen.width / 2, Screen.height / 2, 0); } }

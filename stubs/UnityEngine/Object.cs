@@ -59,12 +59,13 @@ namespace UnityEngine {
 			return map[original];
 		}
 
+		/// <summary>As Unity's serialization: every field of an engine part, the public fields of a script.</summary>
 		private static void CopyFields(Component from, Component to, Dictionary<Object, Object> map) {
 			for (Type t = from.GetType(); t != typeof(Object); t = t.BaseType) {
 				bool engine = t.Namespace != null && t.Namespace.StartsWith("UnityEngine");
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-					if (f.IsNotSerialized || typeof(Delegate).IsAssignableFrom(f.FieldType) || typeof(IDictionary).IsAssignableFrom(f.FieldType)
-						|| (!engine && !f.IsPublic && !f.IsDefined(typeof(SerializeField)))) {
+					if (f.IsDefined(typeof(NonSerializedAttribute)) || typeof(Delegate).IsAssignableFrom(f.FieldType) || typeof(IDictionary).IsAssignableFrom(f.FieldType)
+						|| (!engine && !f.IsPublic)) {
 						continue;
 					}
 					f.SetValue(to, Remap(f.GetValue(from), map));
@@ -112,10 +113,6 @@ namespace UnityEngine {
 			GameObject go = obj as GameObject ?? ((Component)obj).gameObject;
 			go.transform.root.gameObject.persistent = true;
 		}
-	}
-
-	[AttributeUsage(AttributeTargets.Field)]
-	public class SerializeField : Attribute {
 	}
 
 	public sealed class GameObject : Object {
@@ -277,7 +274,6 @@ namespace UnityEngine {
 
 		public GameObject gameObject { get { return go; } }
 		public Transform transform { get { return go.transform; } }
-		public string tag { get { return go.tag; } set { go.tag = value; } }
 
 		public T GetComponent<T>() {
 			return go.GetComponent<T>();

@@ -17,7 +17,7 @@ namespace UnityEngine {
 
 	public struct Touch {
 		public TouchPhase phase;
-		public Vector2 position, deltaPosition;
+		public Vector2 deltaPosition;
 	}
 
 	public static class Input {
@@ -107,7 +107,6 @@ namespace UnityEngine {
 
 	public class AsyncOperation : YieldInstruction {
 		public bool allowSceneActivation = true;
-		public bool isDone;
 		internal string scene;
 	}
 }
@@ -139,7 +138,6 @@ namespace UnityEngine.SceneManagement {
 		internal static void EndOfFrame() {
 			if (preloading != null && preloading.allowSceneActivation) {
 				pending = preloading.scene;
-				preloading.isDone = true;
 				preloading = null;
 			}
 			if (pending != null) {

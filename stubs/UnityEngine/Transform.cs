@@ -12,7 +12,6 @@ namespace UnityEngine {
 		[NonSerialized] internal List<Transform> children = new List<Transform>();
 
 		public Vector3 localPosition { get { return localPos; } set { localPos = value; } }
-		public Quaternion localRotation { get { return localRot; } set { localRot = value; } }
 		public Vector3 localScale { get { return localScl; } set { localScl = value; } }
 		public Transform parent { get { return parentTransform; } set { SetParent(value); } }
 		public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
