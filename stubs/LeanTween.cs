@@ -100,29 +100,34 @@ public class LeanTween : MonoBehaviour {
 		return Add(target, time, () => t.localScale, v => t.localScale = v, to);
 	}
 
+	/// <summary>A tween of one number that read gives and write sets.</summary>
+	private static LTDescr Single(GameObject target, float to, float time, Func<float> read, Action<float> write) {
+		return Add(target, time, () => new Vector3(read(), 0, 0), v => write(v.x), new Vector3(to, 0, 0));
+	}
+
 	public static LTDescr rotateZ(GameObject target, float to, float time) {
 		Transform t = target.transform;
-		return Add(target, time, () => new Vector3(t.eulerAngles.z, 0, 0), v => t.eulerAngles = new Vector3(t.eulerAngles.x, t.eulerAngles.y, v.x), new Vector3(to, 0, 0));
+		return Single(target, to, time, () => t.eulerAngles.z, z => t.eulerAngles = new Vector3(t.eulerAngles.x, t.eulerAngles.y, z));
 	}
 
 	public static LTDescr moveX(GameObject target, float to, float time) {
 		Transform t = target.transform;
-		return Add(target, time, () => new Vector3(t.position.x, 0, 0), v => t.position = new Vector3(v.x, t.position.y, t.position.z), new Vector3(to, 0, 0));
+		return Single(target, to, time, () => t.position.x, x => t.position = new Vector3(x, t.position.y, t.position.z));
 	}
 
 	public static LTDescr moveY(GameObject target, float to, float time) {
 		Transform t = target.transform;
-		return Add(target, time, () => new Vector3(t.position.y, 0, 0), v => t.position = new Vector3(t.position.x, v.x, t.position.z), new Vector3(to, 0, 0));
+		return Single(target, to, time, () => t.position.y, y => t.position = new Vector3(t.position.x, y, t.position.z));
 	}
 
 	public static LTDescr moveLocalX(GameObject target, float to, float time) {
 		Transform t = target.transform;
-		return Add(target, time, () => new Vector3(t.localPosition.x, 0, 0), v => t.localPosition = new Vector3(v.x, t.localPosition.y, t.localPosition.z), new Vector3(to, 0, 0));
+		return Single(target, to, time, () => t.localPosition.x, x => t.localPosition = new Vector3(x, t.localPosition.y, t.localPosition.z));
 	}
 
 	public static LTDescr moveLocalY(GameObject target, float to, float time) {
 		Transform t = target.transform;
-		return Add(target, time, () => new Vector3(t.localPosition.y, 0, 0), v => t.localPosition = new Vector3(t.localPosition.x, v.x, t.localPosition.z), new Vector3(to, 0, 0));
+		return Single(target, to, time, () => t.localPosition.y, y => t.localPosition = new Vector3(t.localPosition.x, y, t.localPosition.z));
 	}
 
 	/// <summary>Stops every tween of the object where it stands, with no complete callback.</summary>
