@@ -104,6 +104,7 @@ public class LevelManager : MonoBehaviour {
 
                 UnityEngine.Debug.Log("INCENTIVISED RESULT COMPLETE");
 				if (showingAdForRevive) {
+					showingAdForRevive = false;
 					Revive ();
 				} else {
 					GlobalManager.GetInstance ().PlaySound ("coin", coinText.GetComponent<AudioSource> ());

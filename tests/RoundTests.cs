@@ -185,7 +185,7 @@ public class RoundTests : GameTest {
 	}
 
 	[Fact]
-	public void ARevivePutsTheAppleBackOnAPlatformAndIsOfferedOnce() {
+	public void ARevivePutsTheAppleBackOnAPlatformAndIsOfferedOnceAndTheNextAdPaysCoins() {
 		StartRound();
 		Run("roll 0 -10", "seed 2", "wait 2", "click ShowAdForRevive", "wait 0.1");
 		Assert.True(Apple.reviveUsed && Apple.justRevived);
@@ -196,6 +196,9 @@ public class RoundTests : GameTest {
 		Run("wait 4", "roll 0 -20", "seed 2", "wait 6");
 		Assert.True(Level.gameOverMenu.activeSelf);
 		Assert.False(Level.gameOverMenu.activeSelf && Object.FindObjectOfType<SpinnerRing>());
+		Run("wait 181", "click ShowRewardedAd", "wait 0.1");
+		Assert.Equal(GlobalManager.AD_REWARD, LevelManager.coins);
+		Assert.Equal(1, Count(Printed, "levelManager Revive"));
 	}
 
 	[Fact]
