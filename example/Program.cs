@@ -72,8 +72,13 @@ public static class Program {
 		}
 	}
 
-	/// <summary>As a button's onClick: OnMute gets the settings menu's mute icon.</summary>
+	/// <summary>As the engine runs a button's onClick: only through a shown button wired to the method. OnMute gets the settings menu's mute icon.</summary>
 	static void Click(string method) {
+		if (!Object.FindObjectsOfType<OnClick>().Any(b => b.method == method && b.transform.position.x >= 0 && b.transform.position.x <= Screen.width
+				&& b.transform.position.y >= 0 && b.transform.position.y <= Screen.height)) {
+			Console.WriteLine("no shown button runs " + method);
+			return;
+		}
 		MonoBehaviour manager = Manager;
 		MethodInfo m = manager.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.Instance);
 		object[] args = m.GetParameters().Length == 0 ? null : new object[] { ((LevelManager)manager).settingsMenu.GetComponent<MenuAnimated>().userObject };
@@ -84,15 +89,18 @@ public static class Program {
 		}
 	}
 
-	/// <summary>The contact that the physics would report, told to both sides.</summary>
+	/// <summary>The contact that the physics would report, told to both sides; with none of that kind active, a line.</summary>
 	static void Hit(string what) {
 		Collider2D apple = Apple.GetComponent<Collider2D>();
-		if (what == "platform") {
-			Host.Collide(apple, Nearest<PlatformController>().GetComponent<Collider2D>());
+		Component other = what == "platform" ? Nearest<PlatformController>() : what == "coin" ? Nearest<CoinController>() : Object.FindObjectOfType<BirdController>();
+		if (!other) {
+			Console.WriteLine("no active " + what);
+		} else if (what == "platform") {
+			Host.Collide(apple, other.GetComponent<Collider2D>());
 		} else if (what == "coin") {
-			Host.Trigger(apple, Nearest<CoinController>().GetComponent<Collider2D>());
+			Host.Trigger(apple, other.GetComponent<Collider2D>());
 		} else {
-			Host.Trigger(Object.FindObjectOfType<BirdController>().GetComponent<Collider2D>(), Apple.GetComponent<AppleController>().worm1.GetComponent<Collider2D>());
+			Host.Trigger(other.GetComponent<Collider2D>(), Apple.GetComponent<AppleController>().worm1.GetComponent<Collider2D>());
 		}
 	}
 

@@ -15,8 +15,8 @@ public static class Scenes {
 		Host.Reset();
 		Host.Build(RegisterPrefabs);
 		Host.RegisterScene("MainScene", BuildMainScene);
-		Host.RegisterScene("CharSelectionScene", BuildCharacterScene);
-		Host.RegisterScene("RouletteScene", BuildCharacterScene);
+		Host.RegisterScene("CharSelectionScene", () => BuildCharacterScene(false));
+		Host.RegisterScene("RouletteScene", () => BuildCharacterScene(true));
 		Host.LoadScene("MainScene");
 	}
 
@@ -36,10 +36,11 @@ public static class Scenes {
 		return go;
 	}
 
-	/// <summary>A button with a label child; a pivot off the centre lets it shake.</summary>
-	static GameObject Button(string name, GameObject parent, float x, float y, float pivotX = 0.5f) {
+	/// <summary>A button that runs the manager's method, with a label child; a pivot off the centre lets it shake.</summary>
+	static GameObject Button(string name, GameObject parent, float x, float y, string method, float pivotX = 0.5f) {
 		GameObject go = Ui(name, parent, x, y);
 		go.AddComponent<Image>();
+		go.AddComponent<OnClick>().method = method;
 		((RectTransform)go.transform).pivot = new Vector2(pivotX, 0.5f);
 		Ui("Text", go, 0, 0).AddComponent<Text>();
 		return go;
@@ -128,33 +129,39 @@ public static class Scenes {
 		GameObject canvas = Make("Canvas", null, 0, 0, typeof(RectTransform), typeof(Canvas));
 		float w = Screen.width, h = Screen.height;
 		GameObject preGameMenu = Menu("preGameMenu", canvas, false);
-		GameObject startGame = Button("buttonStartGame", preGameMenu, w / 2, h / 2);
-		Button("buttonCharacters", preGameMenu, w / 2, h / 3);
+		GameObject startGame = Button("buttonStartGame", preGameMenu, w / 2, h / 2, "StartGame");
+		Button("buttonCharacters", preGameMenu, w / 2, h / 3, "OnCharacterSelect");
 		GameObject inGameMenu = Ui("inGameMenu", canvas, 0, 0, false);
 		Text scoreText = Label("scoreText", inGameMenu, w / 2, h - 100);
 		Text coinText = Label("coinText", inGameMenu, w - 150, h - 100);
 		coinText.gameObject.AddComponent<AudioSource>();
 		GameObject tapSign = Ui("tapSign", inGameMenu, w / 2, h / 3, false);
 		GameObject gameOverMenu = Menu("gameOverMenu", canvas, true);
-		Button("buttonReplay", gameOverMenu, w / 2, h / 2);
-		GameObject buttonAd = Button("buttonAd", gameOverMenu, w / 2 - 300, h / 3, 1);
-		GameObject buttonAdUnavailable = Button("buttonAdUnavailable", gameOverMenu, w / 2 - 300, h / 3, 1);
-		GameObject buttonRoulette = Button("buttonRoulette", gameOverMenu, w / 2 + 300, h / 3, 0);
-		GameObject buttonRouletteUnavailable = Button("buttonRouletteUnavailable", gameOverMenu, w / 2 + 300, h / 3, 0);
+		Button("buttonReplay", gameOverMenu, w / 2, h / 2, "LaunchRestart");
+		GameObject buttonAd = Button("buttonAd", gameOverMenu, w / 2 - 300, h / 3, "ShowRewardedAd", 1);
+		GameObject buttonAdUnavailable = Button("buttonAdUnavailable", gameOverMenu, w / 2 - 300, h / 3, "OnButtonUnavailableAd", 1);
+		GameObject buttonRoulette = Button("buttonRoulette", gameOverMenu, w / 2 + 300, h / 3, "OnRoulette", 0);
+		GameObject buttonRouletteUnavailable = Button("buttonRouletteUnavailable", gameOverMenu, w / 2 + 300, h / 3, "OnButtonUnavailable", 0);
 		Text bestScoreText = Label("bestScoreText", gameOverMenu, w / 2, h - 250);
-		Button("buttonSettings", gameOverMenu, 100, h - 100);
+		Button("buttonSettings", gameOverMenu, 100, h - 100, "OnSettings");
+		Button("buttonShare", gameOverMenu, w / 2 - 300, h / 6, "OnShare");
+		Button("buttonRate", gameOverMenu, w / 2, h / 6, "OnRate");
+		Button("buttonChart", gameOverMenu, w / 2 + 300, h / 6, "OnLeaderboard");
 		GameObject settingsMenu = Menu("settingsMenu", canvas, false);
-		GameObject mute = Button("buttonMute", settingsMenu, w / 2, h / 2);
+		GameObject mute = Button("buttonMute", settingsMenu, w / 2, h / 2, "OnMute");
 		settingsMenu.GetComponent<MenuAnimated>().userObject = mute;
 		mute.AddComponent<Animation>();
-		GameObject buttonNoAds = Button("buttonNoAds", settingsMenu, w / 2, h / 3);
-		Button("buttonRestore", settingsMenu, w / 2, h / 4);
-		Button("buttonInfo", settingsMenu, w / 2, h / 5);
+		GameObject buttonNoAds = Button("buttonNoAds", settingsMenu, w / 2, h / 3, "OnNoAds");
+		Button("buttonRestore", settingsMenu, w / 2, h / 4, "OnRestorePurchases");
+		Button("buttonInfo", settingsMenu, w / 2, h / 5, "OnInfo");
+		Button("buttonBack", settingsMenu, 100, h - 100, "OnBack");
 		GameObject infoMenu = Menu("infoMenu", canvas, false);
 		infoMenu.GetComponent<MenuAnimated>().userObject = Ui("infoPanel", infoMenu, w / 2, h / 2);
-		Button("buttonMail", infoMenu, w / 2, h / 4);
+		Button("buttonMail", infoMenu, w / 2 - 150, h / 4, "MailTo");
+		Button("buttonFb", infoMenu, w / 2 + 150, h / 4, "OnFb");
+		Button("buttonBack", infoMenu, 100, h - 100, "OnBack");
 		GameObject reviveMenu = Menu("reviveMenu", canvas, false);
-		Button("buttonRevive", reviveMenu, w / 2, h / 3, 0);
+		Button("buttonRevive", reviveMenu, w / 2, h / 3, "ShowAdForRevive", 0);
 		GameObject message = Ui("message", canvas, 0, 0, false);
 		message.AddComponent<Text>();
 
@@ -188,16 +195,17 @@ public static class Scenes {
 		lm.canvas = canvas.GetComponent<Canvas>();
 	}
 
-	/// <summary>CharSelectionScene and RouletteScene hold the same objects.</summary>
-	static void BuildCharacterScene() {
+	/// <summary>CharSelectionScene and RouletteScene hold the same objects; the roulette's button spins and its Buy starts hidden.</summary>
+	static void BuildCharacterScene(bool roulette) {
 		Make("Main Camera", null, 0, 0, typeof(Camera)).tag = "MainCamera";
 		GameObject world = Make("World", null, 0, 0);
 		CharacterManager cm = Make("CharacterManager", world, 0, 0, typeof(CharacterManager)).GetComponent<CharacterManager>();
 		GameObject canvas = Make("Canvas", null, 0, 0, typeof(RectTransform), typeof(Canvas));
 		cm.panel = Menu("panel", canvas, true);
-		cm.button = Button("button", cm.panel, Screen.width / 2, 150);
-		cm.buttonBuy = Button("buttonBuy", cm.panel, Screen.width / 2, 150);
-		Button("buttonBack", cm.panel, 100, Screen.height - 100);
+		cm.button = Button("button", cm.panel, Screen.width / 2, 150, roulette ? "RunRoulette" : "OnSelectChar");
+		cm.buttonBuy = Button("buttonBuy", cm.panel, Screen.width / 2, 150, "BuyCharacter");
+		cm.buttonBuy.SetActive(!roulette);
+		Button("buttonBack", cm.panel, 100, Screen.height - 100, "OnBack");
 		cm.wormsTitle = Label("wormsTitle", canvas, Screen.width / 2, Screen.height - 100);
 	}
 }

@@ -38,6 +38,7 @@ public class CharacterTests : GameTest {
 
 	[Fact]
 	public void SelectSavesTheShownCharacterForTheNextRound() {
+		ObscuredPrefs.SetString("characters", "111111111111111");
 		Load("CharSelectionScene", ("charType", 1));
 		Run("drag -300", "wait 3");
 		int shown = Shown;

@@ -34,7 +34,8 @@ public class MenuTests : GameTest {
 		Assert.Equal(new[] { 1, 5, 9 }, shown);
 		Assert.Equal(10, PlayerPrefs.GetInt("gamesCount"));
 		ObscuredPrefs.SetBool("no_ads", true);
-		PlayerPrefs.SetInt("gamesCount", 5);
+		StartRound(("gamesCount", 5));
+		Lose();
 		LevelManager old = Level;
 		Run("click LaunchRestart", "wait 0.3");
 		Assert.Equal(3, Count(Printed, "interstitial shown"));
@@ -69,6 +70,7 @@ public class MenuTests : GameTest {
 
 	[Fact]
 	public void UnavailableButtonsShakeWhereTheButtonTheyStandForIs() {
+		GlobalManager.lastAdTime = System.DateTime.Now;
 		StartRound();
 		Lose();
 		MenuAnimated menu = Level.gameOverMenu.GetComponent<MenuAnimated>();
@@ -82,7 +84,9 @@ public class MenuTests : GameTest {
 
 	[Fact]
 	public void ShareRateFacebookAndMailOpenTheirPages() {
-		Run("click OnShare", "click OnRate", "click OnFb", "click MailTo");
+		StartRound();
+		Lose();
+		Run("click OnShare", "click OnRate", "click OnSettings", "wait 0.6", "click OnInfo", "wait 0.6", "click OnFb", "click MailTo");
 		Assert.Contains("currentActivity.startActivity(android.content.Intent.createChooser)", Printed);
 		Assert.Contains("[open] market://details?id=" + GlobalManager.ANDROID_PACKAGE_NAME, Printed);
 		Assert.Contains("[open] https://www.facebook.com/", Printed);
@@ -93,15 +97,15 @@ public class MenuTests : GameTest {
 	public void NoAdsIsOnlyGivenOnceTheStorePaysAndIsRestored() {
 		StartRound();
 		Lose();
-		Run("click OnNoAds", "wait 0.1", "click OnRestorePurchases", "click OnSettings");
+		Run("click OnSettings", "wait 0.6", "click OnNoAds", "wait 0.1", "click OnRestorePurchases", "click OnBack", "wait 0.6", "click OnSettings", "wait 0.6");
 		Assert.False(ObscuredPrefs.GetBool("no_ads"));
 		Assert.True(Level.buttonNoAds.activeSelf);
 		StandInStore.pays = true;
-		Run("click OnNoAds", "wait 0.1", "click OnSettings");
+		Run("click OnNoAds", "wait 0.1", "click OnBack", "wait 0.6", "click OnSettings");
 		Assert.True(ObscuredPrefs.GetBool("no_ads"));
 		Assert.False(Level.buttonNoAds.activeSelf);
 		ObscuredPrefs.SetBool("no_ads", false);
-		Run("click OnRestorePurchases");
+		Run("wait 0.6", "click OnRestorePurchases");
 		Assert.True(ObscuredPrefs.GetBool("no_ads"));
 	}
 
@@ -133,7 +137,8 @@ public class MenuTests : GameTest {
 		Load("MainScene");
 		Run("click OnCharacterSelect", "wait 0.3");
 		Assert.Equal("CharSelectionScene", SceneManager.GetActiveScene().name);
-		Load("MainScene");
+		StartRound(("coins", 100));
+		Lose();
 		Run("click OnRoulette", "wait 0.3");
 		Assert.Equal("RouletteScene", SceneManager.GetActiveScene().name);
 		Assert.Equal("100", Characters.button.GetComponentInChildren<Text>().text);

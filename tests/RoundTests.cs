@@ -22,7 +22,8 @@ public class RoundTests : GameTest {
 
 	[Fact]
 	public void TheTutorialRoundStartsByItselfWithTheTapSignAndIgnoresStartGame() {
-		Run("click StartGame", "wait 1");
+		Run("wait 1");
+		Level.StartGame();
 		Assert.True(Level.inGameMenu.activeSelf && Level.tapSign.activeSelf);
 		Assert.True(Level.buttonStartGame.activeSelf);
 		Assert.Contains("Snap", Apple.snappingWorm.GetComponent<Animator>().triggers);
