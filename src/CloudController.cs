@@ -11,9 +11,9 @@ public class CloudController : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		// Repeat with a negative length wraps the offset into (-width, 0]. The mutation is on
-		// sharedMaterial, so every renderer using it scrolls.
-		float offset = Mathf.Repeat (scrollSpeed * -Time.time - 2, -this.GetComponent<MeshRenderer>().sharedMaterial.GetTextureScale ("_MainTex").x);
+		// Repeat wraps the offset into [0, width). The mutation is on sharedMaterial, so every
+		// renderer using it scrolls.
+		float offset = Mathf.Repeat (scrollSpeed * -Time.time - 2, this.GetComponent<MeshRenderer>().sharedMaterial.GetTextureScale ("_MainTex").x);
 		this.GetComponent<MeshRenderer>().sharedMaterial.SetTextureOffset("_MainTex", new Vector2(offset, 0));
 	}
 }

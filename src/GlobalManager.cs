@@ -276,7 +276,6 @@ public class GlobalManager : MonoBehaviour {
 		yield return new WaitForEndOfFrame();
 		Texture2D tex = new Texture2D(Screen.width, Screen.height);
 		tex.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
-		tex.Apply();
 
 		Color color = Color.clear;
 		// The first copy clears its left half, the second its right half, so each image keeps one
@@ -286,6 +285,7 @@ public class GlobalManager : MonoBehaviour {
 				tex.SetPixel(x, y, color);
 			}
 		}
+		tex.Apply();
 
 		GameObject go = new GameObject("Screenshot");
 		RectTransform rectTransform = go.AddComponent<RectTransform>();
@@ -300,10 +300,10 @@ public class GlobalManager : MonoBehaviour {
 		rectTransform.pivot = Vector2.zero;
 		go.layer = LayerMask.NameToLayer("UI");
 		go.transform.SetParent(transitionCanvas.transform);
+		rectTransform.localScale = Vector3.one;
 
 		tex = new Texture2D(Screen.width, Screen.height);
 		tex.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
-		tex.Apply();
 
 		color = Color.clear;
 		for (int y = 0; y < Screen.height; ++y) {
@@ -311,6 +311,7 @@ public class GlobalManager : MonoBehaviour {
 				tex.SetPixel(x, y, color);
 			}
 		}
+		tex.Apply();
 	
 		go = new GameObject("Screenshot");
 		rectTransform = go.AddComponent<RectTransform>();

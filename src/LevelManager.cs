@@ -176,7 +176,7 @@ public class LevelManager : MonoBehaviour {
 		// Random.Range with floats can return gapMax itself.
 		gap = Random.Range (gapMin, gapMax); 
 		// Early platforms (score under 5) get their larger gaps cut by 30%.
-		if (score < 5 && gap > (gapMax - gapMin) / 2) {
+		if (score < 5 && gap > (gapMax + gapMin) / 2) {
 			gap *= 0.7f;
 		}
 		// A 1 in 7 roll after score 6 gives a much narrower platform, with half the gap to
@@ -637,7 +637,8 @@ public class LevelManager : MonoBehaviour {
 			// Remaining cooldown in whole seconds. For example, a 300 s cooldown with the last ad
 			// 120 s ago gives 180.
 			secondsToUnlockAd = (int) (GlobalManager.SECONDS_BETWEEN_REWARDED_ADS - (System.DateTime.Now.Ticks - GlobalManager.lastAdTime.Ticks) / System.TimeSpan.TicksPerSecond);
-			if (secondsToUnlockAd > GlobalManager.SECONDS_BETWEEN_REWARDED_ADS) {
+			// Elapsed seconds as a long, since the int above overflows while no ad has been shown yet.
+			if ((System.DateTime.Now.Ticks - GlobalManager.lastAdTime.Ticks) / System.TimeSpan.TicksPerSecond >= GlobalManager.SECONDS_BETWEEN_REWARDED_ADS) {
 				buttonAd.SetActive (true);
 				buttonAdUnavailable.SetActive (false);
 				StartCoroutine (AnimateButton (buttonAd));

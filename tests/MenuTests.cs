@@ -21,6 +21,11 @@ public class MenuTests : GameTest {
 		Assert.Matches("^02:5[0-9]$", Level.buttonAdUnavailable.GetComponentInChildren<Text>().text);
 		Run("wait 180");
 		Assert.True(Level.buttonAd.activeSelf && !Level.buttonAdUnavailable.activeSelf);
+		GlobalManager.lastAdTime = System.DateTime.Now.AddSeconds(-181);
+		Run("click LaunchRestart", "wait 0.5", "click StartGame", "wait 1");
+		Lose();
+		Assert.True(Level.buttonAd.activeSelf);
+		Assert.DoesNotContain("-", Level.buttonAdUnavailable.GetComponentInChildren<Text>().text);
 	}
 
 	[Fact]

@@ -225,11 +225,14 @@ public class RoundTests : GameTest {
 	}
 
 	[Fact]
-	public void TheCloudWritesItsTextureOffset() {
+	public void TheCloudScrollsItsTextureOffset() {
 		Material material = Object.FindObjectOfType<CloudController>().GetComponent<MeshRenderer>().sharedMaterial;
 		material.mainTextureOffset = new Vector2(5, 5);
 		Run("wait 0.1");
-		Assert.InRange(material.mainTextureOffset.x, -material.mainTextureScale.x, 0);
+		float before = material.mainTextureOffset.x;
+		Run("wait 1");
+		Assert.InRange(before - material.mainTextureOffset.x, 0.019f, 0.021f);
+		Assert.InRange(material.mainTextureOffset.x, 0, material.mainTextureScale.x);
 		Assert.Equal(0, material.mainTextureOffset.y);
 	}
 }
