@@ -634,11 +634,11 @@ public class LevelManager : MonoBehaviour {
 
 		//unlock ad after time
 		if (HZIncentivizedAd.IsAvailable()) {
-			// Remaining cooldown in whole seconds. For example, a 300 s cooldown with the last ad
-			// 120 s ago gives 180.
 			// The cooldown is judged on the elapsed seconds as a long, since the remaining count
 			// overflows an int while no ad has been shown yet.
 			long elapsedSeconds = (System.DateTime.Now.Ticks - GlobalManager.lastAdTime.Ticks) / System.TimeSpan.TicksPerSecond;
+			// Remaining cooldown in whole seconds. For example, a 300 s cooldown with the last ad
+			// 120 s ago gives 180.
 			secondsToUnlockAd = (int) (GlobalManager.SECONDS_BETWEEN_REWARDED_ADS - elapsedSeconds);
 			if (elapsedSeconds >= GlobalManager.SECONDS_BETWEEN_REWARDED_ADS) {
 				buttonAd.SetActive (true);
