@@ -52,7 +52,7 @@ public class GlobalManager : MonoBehaviour {
 
 	public Dictionary<string, AudioClip> sfxList;
 
-	private static Action<bool> st = delegate(bool success) {
+	private static Action<bool> authenticationCallback = delegate(bool success) {
 		if (success) {
 			Debug.Log("You've successfully logged in");
 		} else {
@@ -69,7 +69,7 @@ public class GlobalManager : MonoBehaviour {
 		if (!instance) {
 			
 			GooglePlayGames.PlayGamesPlatform.Activate();
-			Social.localUser.Authenticate(st);
+			Social.localUser.Authenticate(authenticationCallback);
 
 			PlayGamesClientConfiguration config = new PlayGamesClientConfiguration.Builder()
 				.Build();
