@@ -598,18 +598,18 @@ public class LevelManager : MonoBehaviour {
 				bestScoreText.text = "Best score!";
 				ObscuredPrefs.SetInt ("bestScore",score);
 				bestScoreText.transform.position += new Vector3 (0,-100,0);
-				GameObject ph = GameObject.Instantiate(bestScoreText.gameObject);
-				ph.transform.SetParent(bestScoreText.transform.parent);
-				ph.transform.localScale = Vector3.one;
-				ph.GetComponent<Text>().color = new Color(0,0,0,0.5f);
-				ph.transform.position = bestScoreText.transform.position;
-				LeanTween.scale(ph.gameObject,Vector3.one*1.3f,0.3f).setLoopPingPong().setEase(LeanTweenType.easeOutBack);
+				GameObject shadow = GameObject.Instantiate(bestScoreText.gameObject);
+				shadow.transform.SetParent(bestScoreText.transform.parent);
+				shadow.transform.localScale = Vector3.one;
+				shadow.GetComponent<Text>().color = new Color(0,0,0,0.5f);
+				shadow.transform.position = bestScoreText.transform.position;
+				LeanTween.scale(shadow,Vector3.one*1.3f,0.3f).setLoopPingPong().setEase(LeanTweenType.easeOutBack);
 				bestScoreText.transform.SetParent(null);
-				bestScoreText.transform.SetParent(ph.transform.parent);
-				bestScoreText.transform.position = ph.transform.position-new Vector3(0,0,1);
+				bestScoreText.transform.SetParent(shadow.transform.parent);
+				bestScoreText.transform.position = shadow.transform.position-new Vector3(0,0,1);
 				bestScoreText.transform.localScale = Vector3.one;
 				LeanTween.scale(bestScoreText.gameObject,Vector3.one*1.2f,0.3f).setLoopPingPong().setEase(LeanTweenType.easeOutBack);
-				LeanTween.moveY(ph.gameObject,ph.transform.position.y-6,0.3f).setLoopPingPong().setEase(LeanTweenType.easeOutBack);
+				LeanTween.moveY(shadow,shadow.transform.position.y-6,0.3f).setLoopPingPong().setEase(LeanTweenType.easeOutBack);
 			}
 		} else if (ObscuredPrefs.GetInt ("tutorialFinished") == 0){
 			bestScoreText.gameObject.SetActive (false);
