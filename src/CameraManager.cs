@@ -25,8 +25,6 @@ public class CameraManager : MonoBehaviour {
             return;
         }
 
-        Quaternion rot = this.transform.rotation;
-        this.transform.rotation = rot;
 	    this.transform.position = new Vector3(
             this.transform.position.x + (this.mainCharacter.transform.position.x + this.offsetX - this.transform.position.x) / 15 * Time.timeScale, 
             this.transform.position.y + (this.mainCharacter.transform.position.y + this.offsetY - this.transform.position.y) / this.lagY * Time.timeScale, 

@@ -57,7 +57,7 @@ public class CharacterManager : MonoBehaviour {
         characterSelector.transform.parent  =  this.transform.parent;
 		// Radius grows with the count so spacing stays roughly constant. 10 characters give a
 		// radius of about 3.18.
-		float radius = (float) GlobalManager.totalChars / Mathf.PI;
+		float radius = GlobalManager.totalChars / Mathf.PI;
 
 		float startAngle = Mathf.PI / 2 ;
         int index = 0;
